@@ -309,8 +309,8 @@ namespace GK2DayPlanner
                 _diagKey = key;
                 Diag.Log("HUD plate " + (build ? "built" : "re-laid out after a screen size change")
                     + " at screen " + Screen.width + "x" + Screen.height
-                    + ": likes counter rect " + Diag.R(ScreenRect(_likes.rectTransform))
-                    + " (px), plate rect " + Diag.R(ScreenRect(_rt)) + " (px), plate size " + _rt.sizeDelta
+                    + ": likes counter rect " + Diag.DescribeRect(ScreenRect(_likes.rectTransform))
+                    + " (px), plate rect " + Diag.DescribeRect(ScreenRect(_rt)) + " (px), plate size " + _rt.sizeDelta
                     + " (UI units), text " + System.Math.Round((double)_label.preferredWidth, 1) + "x"
                     + System.Math.Round((double)_label.preferredHeight, 1) + " at font size " + _label.fontSize
                     + ", likes font " + _likes.fontSize

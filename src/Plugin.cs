@@ -82,44 +82,44 @@ namespace GK2DayPlanner
             BeginCfgBatch();
             CfgMigrate.Run(Config);
 
-            MorningPopup = Config.Bind("1 Morning", "Enabled", true, Cm.D("A thought bubble over your head when a new day starts, saying what the day is good for.", "Morning reminder", 0, false, null, true));
-            MorningShowEvents = Config.Bind("1 Morning", "ShowEvents", true, Cm.D("Off leaves just the name of the day.", "Say what the day allows", 1, false, null, true));
-            MorningShowOrders = Config.Bind("1 Morning", "ShowOrders", true, Cm.D("Add a line when a finished town order waits at the order board for its reward.", "Mention the orders", 2, false, null, true));
-            MorningOnlyWhenSomething = Config.Bind("1 Morning", "OnlyWhenSomethingToDo", false, Cm.D("Skip the reminder on a day that allows nothing and has no order ready to hand in.", "Only when there is something", 3, false, null, true));
-            MorningOnLoad = Config.Bind("1 Morning", "OnLoad", true, Cm.D("Also show the reminder a few seconds after you load a save, so you know where you are in the week.", "After loading a save", 4, false, null, true));
-            MorningOpensPanel = Config.Bind("1 Morning", "OpenPanel", false, Cm.D("Open the full week panel in the morning instead of the bubble.", "Open the panel instead", 5, false, null, true));
-            MorningHour = Config.Bind("1 Morning", "Hour", 1.2f, Cm.D("Game hour after midnight when the thought appears, e.g. 1.2 = 01:12. Asleep then? It comes when you wake up.", "When in the morning (game hour)", 6, false, new AcceptableValueRange<float>(0, 12), true));
+            MorningPopup = Config.Bind("1 Morning", "Enabled", true, ConfigManagerDescriptions.CreateDescription("A thought bubble over your head when a new day starts, saying what the day is good for.", "Morning reminder", 0, false, null, true));
+            MorningShowEvents = Config.Bind("1 Morning", "ShowEvents", true, ConfigManagerDescriptions.CreateDescription("Off leaves just the name of the day.", "Say what the day allows", 1, false, null, true));
+            MorningShowOrders = Config.Bind("1 Morning", "ShowOrders", true, ConfigManagerDescriptions.CreateDescription("Add a line when a finished town order waits at the order board for its reward.", "Mention the orders", 2, false, null, true));
+            MorningOnlyWhenSomething = Config.Bind("1 Morning", "OnlyWhenSomethingToDo", false, ConfigManagerDescriptions.CreateDescription("Skip the reminder on a day that allows nothing and has no order ready to hand in.", "Only when there is something", 3, false, null, true));
+            MorningOnLoad = Config.Bind("1 Morning", "OnLoad", true, ConfigManagerDescriptions.CreateDescription("Also show the reminder a few seconds after you load a save, so you know where you are in the week.", "After loading a save", 4, false, null, true));
+            MorningOpensPanel = Config.Bind("1 Morning", "OpenPanel", false, ConfigManagerDescriptions.CreateDescription("Open the full week panel in the morning instead of the bubble.", "Open the panel instead", 5, false, null, true));
+            MorningHour = Config.Bind("1 Morning", "Hour", 1.2f, ConfigManagerDescriptions.CreateDescription("Game hour after midnight when the thought appears, e.g. 1.2 = 01:12. Asleep then? It comes when you wake up.", "When in the morning (game hour)", 6, false, new AcceptableValueRange<float>(0, 12), true));
             ThoughtKey = Config.Bind("1 Morning", "ThoughtKey",
-                new KeyboardShortcut(KeyCode.U), Cm.D("Shows today's thought bubble right now, whatever the time.", "Think about today", 7, false, null, true));
+                new KeyboardShortcut(KeyCode.U), ConfigManagerDescriptions.CreateDescription("Shows today's thought bubble right now, whatever the time.", "Think about today", 7, false, null, true));
 
-            EveningPopup = Config.Bind("2 Evening", "Enabled", true, Cm.D("Late in a day whose weekly thing you haven't done yet, a thought bubble reminds you while there is still time.", "Evening reminder", 0, false, null, true));
-            EveSermon = Config.Bind("2 Evening", "Sermon", true, Cm.D("Late on Wrath, if you haven't held this week's sermon at the church yet.", "Remind: no sermon yet (Wrath)", 1, false, null, true));
-            EveResurrection = Config.Bind("2 Evening", "Resurrection", true, Cm.D("Late on Envy, if you haven't used the resurrection device yet; it has power only that day.", "Remind: no one raised yet (Envy)", 2, false, null, true));
-            EveOrders = Config.Bind("2 Evening", "Orders", true, Cm.D("Late on Pride, if order slots are still free; new town orders can be taken only on Pride.", "Remind: free order slots (Pride)", 3, false, null, true));
-            EvePrMachine = Config.Bind("2 Evening", "PrMachine", true, Cm.D("Late on Gluttony, if the PR Machine isn't running; it can be loaded only that day.", "Remind: PR Machine not running (Gluttony)", 4, false, null, true));
-            EveBattle = Config.Bind("2 Evening", "Battle", true, Cm.D("Late on Sloth, if the map offers a battle and you haven't fought it.", "Remind: no battle yet (Sloth)", 5, false, null, true));
-            EveTears = Config.Bind("2 Evening", "Tears", true, Cm.D("Late on Lust, if the Goddess's blue crystals still lie by her statue; she weeps new ones on Envy only after they're picked up.", "Remind: blue crystals still lying (Lust)", 6, false, null, true));
-            EveCorpses = Config.Bind("2 Evening", "Corpses", true, Cm.D("Late on Wrath, if you haven't told Agatha how many corpses you need; only possible on Wrath, and her answer stays until you change it.", "Remind: corpse count (Wrath)", 7, false, null, true));
-            EveRewards = Config.Bind("2 Evening", "Rewards", true, Cm.D("Late on any day, if finished town orders wait at the order board for their reward. Quiet while Clerk Desk's clerk collects them.", "Remind: rewards at the order board", 8, false, null, true));
-            EveningHour = Config.Bind("2 Evening", "Hour", 17f, Cm.D("Game hour of the evening reminder, e.g. 17 = 17:00; night falls at 18:00 and the day ends at midnight.", "When in the evening (game hour)", 9, false, new AcceptableValueRange<float>(7, 23.25f), true));
+            EveningPopup = Config.Bind("2 Evening", "Enabled", true, ConfigManagerDescriptions.CreateDescription("Late in a day whose weekly thing you haven't done yet, a thought bubble reminds you while there is still time.", "Evening reminder", 0, false, null, true));
+            EveSermon = Config.Bind("2 Evening", "Sermon", true, ConfigManagerDescriptions.CreateDescription("Late on Wrath, if you haven't held this week's sermon at the church yet.", "Remind: no sermon yet (Wrath)", 1, false, null, true));
+            EveResurrection = Config.Bind("2 Evening", "Resurrection", true, ConfigManagerDescriptions.CreateDescription("Late on Envy, if you haven't used the resurrection device yet; it has power only that day.", "Remind: no one raised yet (Envy)", 2, false, null, true));
+            EveOrders = Config.Bind("2 Evening", "Orders", true, ConfigManagerDescriptions.CreateDescription("Late on Pride, if order slots are still free; new town orders can be taken only on Pride.", "Remind: free order slots (Pride)", 3, false, null, true));
+            EvePrMachine = Config.Bind("2 Evening", "PrMachine", true, ConfigManagerDescriptions.CreateDescription("Late on Gluttony, if the PR Machine isn't running; it can be loaded only that day.", "Remind: PR Machine not running (Gluttony)", 4, false, null, true));
+            EveBattle = Config.Bind("2 Evening", "Battle", true, ConfigManagerDescriptions.CreateDescription("Late on Sloth, if the map offers a battle and you haven't fought it.", "Remind: no battle yet (Sloth)", 5, false, null, true));
+            EveTears = Config.Bind("2 Evening", "Tears", true, ConfigManagerDescriptions.CreateDescription("Late on Lust, if the Goddess's blue crystals still lie by her statue; she weeps new ones on Envy only after they're picked up.", "Remind: blue crystals still lying (Lust)", 6, false, null, true));
+            EveCorpses = Config.Bind("2 Evening", "Corpses", true, ConfigManagerDescriptions.CreateDescription("Late on Wrath, if you haven't told Agatha how many corpses you need; only possible on Wrath, and her answer stays until you change it.", "Remind: corpse count (Wrath)", 7, false, null, true));
+            EveRewards = Config.Bind("2 Evening", "Rewards", true, ConfigManagerDescriptions.CreateDescription("Late on any day, if finished town orders wait at the order board for their reward. Quiet while Clerk Desk's clerk collects them.", "Remind: rewards at the order board", 8, false, null, true));
+            EveningHour = Config.Bind("2 Evening", "Hour", 17f, ConfigManagerDescriptions.CreateDescription("Game hour of the evening reminder, e.g. 17 = 17:00; night falls at 18:00 and the day ends at midnight.", "When in the evening (game hour)", 9, false, new AcceptableValueRange<float>(7, 23.25f), true));
 
             ToggleWindowKey = Config.Bind("3 Week window", "ToggleWindow",
-                new KeyboardShortcut(KeyCode.F3), Cm.D("Opens and closes the week panel.", "Open the week", 0, false, null, true));
-            WindowScale = Config.Bind("3 Week window", "Scale", 0.85f, Cm.D("Size of the week window, text included. 1 is the size of the game's own windows.", "Window size", 1, false, new AcceptableValueRange<float>(0.5f, 1.5f), true));
-            PauseGame = Config.Bind("3 Week window", "PauseGame", true, Cm.D("The game stands still while the week window is open, as it does for its own windows.", "Pause the game", 2, false, null, true));
+                new KeyboardShortcut(KeyCode.F3), ConfigManagerDescriptions.CreateDescription("Opens and closes the week panel.", "Open the week", 0, false, null, true));
+            WindowScale = Config.Bind("3 Week window", "Scale", 0.85f, ConfigManagerDescriptions.CreateDescription("Size of the week window, text included. 1 is the size of the game's own windows.", "Window size", 1, false, new AcceptableValueRange<float>(0.5f, 1.5f), true));
+            PauseGame = Config.Bind("3 Week window", "PauseGame", true, ConfigManagerDescriptions.CreateDescription("The game stands still while the week window is open, as it does for its own windows.", "Pause the game", 2, false, null, true));
 
-            HudDayClock = Config.Bind("4 HUD", "DayAndClock", true, Cm.D("Today's day and the time on a small plate under the likes counter.", "Day and time on the HUD", 0, false, null, true));
-            HudWeekButton = Config.Bind("4 HUD", "WeekButton", true, Cm.D("Clicking the day and time plate opens the week. The plate is only there while the day and time on the HUD are on.", "Click it to open the week", 1, false, null, true));
+            HudDayClock = Config.Bind("4 HUD", "DayAndClock", true, ConfigManagerDescriptions.CreateDescription("Today's day and the time on a small plate under the likes counter.", "Day and time on the HUD", 0, false, null, true));
+            HudWeekButton = Config.Bind("4 HUD", "WeekButton", true, ConfigManagerDescriptions.CreateDescription("Clicking the day and time plate opens the week. The plate is only there while the day and time on the HUD are on.", "Click it to open the week", 1, false, null, true));
 
-            PadWindowKey = Config.Bind("Gamepad", "WindowKey", DefaultPadWindow, Cm.D("Gamepad action that opens and closes the week, by the game's own name (LeftTrigger+LeftStick is L2+L3; None = unbound). All names: Settings.txt.", "Open the week", 0, false, null, true));
-            PadThoughtKey = Config.Bind("Gamepad", "ThoughtKey", "None", Cm.D("Gamepad action that shows today's thought bubble (None = unbound). All names: Settings.txt.", "Think about today", 1, false, null, true));
-            PadL3WithLantern = Config.Bind("Gamepad", "L3WithLantern", false, Cm.D("With Keeper's Lantern (Melletor's mods) its wheel is on L3 and reacts to any L3 press, so our bindings that use L3 stay off. On keeps them anyway.", "Keep L3 with Keeper's Lantern", 2, false, null, true));
-            PadExclusive = Config.Bind("Gamepad", "ExclusivePlain", true, Cm.D("When on, a binding without a chord stays quiet while L2, R2 or R1 is held, so another mod can use that same button as a chord.", "Leave chords alone", 10, true, null, true));
-            PadLogInput = Config.Bind("Gamepad", "LogInput", false, Cm.D("Gamepad: write every pressed key to the log, to help pick a binding.", "Log pad input", 11, true, null, true));
+            PadWindowKey = Config.Bind("Gamepad", "WindowKey", DefaultPadWindow, ConfigManagerDescriptions.CreateDescription("Gamepad action that opens and closes the week, by the game's own name (LeftTrigger+LeftStick is L2+L3; None = unbound). All names: Settings.txt.", "Open the week", 0, false, null, true));
+            PadThoughtKey = Config.Bind("Gamepad", "ThoughtKey", "None", ConfigManagerDescriptions.CreateDescription("Gamepad action that shows today's thought bubble (None = unbound). All names: Settings.txt.", "Think about today", 1, false, null, true));
+            PadL3WithLantern = Config.Bind("Gamepad", "L3WithLantern", false, ConfigManagerDescriptions.CreateDescription("With Keeper's Lantern (Melletor's mods) its wheel is on L3 and reacts to any L3 press, so our bindings that use L3 stay off. On keeps them anyway.", "Keep L3 with Keeper's Lantern", 2, false, null, true));
+            PadExclusive = Config.Bind("Gamepad", "ExclusivePlain", true, ConfigManagerDescriptions.CreateDescription("When on, a binding without a chord stays quiet while L2, R2 or R1 is held, so another mod can use that same button as a chord.", "Leave chords alone", 10, true, null, true));
+            PadLogInput = Config.Bind("Gamepad", "LogInput", false, ConfigManagerDescriptions.CreateDescription("Gamepad: write every pressed key to the log, to help pick a binding.", "Log pad input", 11, true, null, true));
             // Set once, so 0.4.0's off-by-default bindings don't switch off later.
-            ConfigEntry<bool> padB = Config.Bind("Internal", "PadDefaultsApplied", false, Cm.D("Set once the gamepad defaults of 0.4.0 have been applied.", "Pad defaults applied", 0, true, null, false));
-            BattleDoneOn = Config.Bind("Internal", "BattleDoneOn", "", Cm.D("The save and day of the last Sloth battle, so a reload of that day doesn't remind again.", "Battle done on", 0, true, null, false));
-            CorpsesDoneOn = Config.Bind("Internal", "CorpsesDoneOn", "", Cm.D("The save and day you last answered Agatha's corpse count, so a reload of that day doesn't remind again.", "Corpse count set on", 0, true, null, false));
+            ConfigEntry<bool> padB = Config.Bind("Internal", "PadDefaultsApplied", false, ConfigManagerDescriptions.CreateDescription("Set once the gamepad defaults of 0.4.0 have been applied.", "Pad defaults applied", 0, true, null, false));
+            BattleDoneOn = Config.Bind("Internal", "BattleDoneOn", "", ConfigManagerDescriptions.CreateDescription("The save and day of the last Sloth battle, so a reload of that day doesn't remind again.", "Battle done on", 0, true, null, false));
+            CorpsesDoneOn = Config.Bind("Internal", "CorpsesDoneOn", "", ConfigManagerDescriptions.CreateDescription("The save and day you last answered Agatha's corpse count, so a reload of that day doesn't remind again.", "Corpse count set on", 0, true, null, false));
             // Runs once per config file: an unbound pad window key gets the default chord and
             // ExclusivePlain is switched on, then the flag is stored so later user choices stand.
             if (!padB.Value)
@@ -147,7 +147,7 @@ namespace GK2DayPlanner
             catch (Exception e) { Log.LogWarning("Input patch: " + e.Message); }
 
             // The mod's own language: empty follows the game.
-            ConfigEntry<string> langEntry = Language = Config.Bind("Language", "Language", "", Cm.D("Language of this mod's texts: a code such as en, ru, pt-br, zh_cn, or your own with a file in the mod's Localization folder. Empty follows the game.", "Language", 0, false, null, true));
+            ConfigEntry<string> langEntry = Language = Config.Bind("Language", "Language", "", ConfigManagerDescriptions.CreateDescription("Language of this mod's texts: a code such as en, ru, pt-br, zh_cn, or your own with a file in the mod's Localization folder. Empty follows the game.", "Language", 0, false, null, true));
             ExtLoc.Override = langEntry.Value;
             langEntry.SettingChanged += delegate { ExtLoc.Override = langEntry.Value; };
 
@@ -183,7 +183,7 @@ namespace GK2DayPlanner
             // only the event and the input lock are released before this point.
             if (_quitting) return; // Unity is closing down
             Wheel.Remove();
-            try { Harmony.UnpatchID(Guid); } catch (Exception e) { Log.LogWarning("Unpatch: " + e.Message); }
+            try { new Harmony(Guid).UnpatchAll(Guid); } catch (Exception e) { Log.LogWarning("Unpatch: " + e.Message); }
             try { if (_overlay != null) UnityEngine.Object.Destroy(_overlay); } catch { }
             _hudPlate.Destroy();
             if (Instance == this) Instance = null;
@@ -474,7 +474,7 @@ namespace GK2DayPlanner
             // parse is returned.
             get { if (_padThoughtName != PadThoughtKey.Value) { _padThoughtName = PadThoughtKey.Value; _padThoughtChord = Pad.ParseChord(_padThoughtName, "None"); } return _padThoughtChord; }
         }
-        private Pad.Chord PadWindow
+        internal Pad.Chord PadWindow
         {
             get { if (_padWindowName != PadWindowKey.Value) { _padWindowName = PadWindowKey.Value; _padWindowChord = Pad.ParseChord(_padWindowName, "None"); } return _padWindowChord; }
         }
