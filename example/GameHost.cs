@@ -173,7 +173,7 @@ namespace GK2ThoughtfulWeek.Example
             foreach (KeyCode h in held) Input.Held.Remove(h);
         }
 
-        // A pad press: the last key goes down while the others are held.
+        // A pad press: the last key goes down while the others are held, then all are let go.
         public void PadPress(params GameKey[] keys)
         {
             LazyInput.IsGamepadActive = true;
@@ -181,6 +181,7 @@ namespace GK2ThoughtfulWeek.Example
             LazyInput.PadDown.Add(keys.Last());
             Frame();
             LazyInput.PadHeld.Clear();
+            Frame();    // and let go
         }
 
         private void Call(string method)
