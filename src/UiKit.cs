@@ -48,7 +48,7 @@ namespace GK2DayPlanner
             return img;
         }
 
-        public static Sprite Sprite(string spriteId)
+        private static Sprite Sprite(string spriteId)
         {
             if (spriteId == null) return null;
             Sprite s;

@@ -83,7 +83,6 @@ namespace BepInEx.Logging
         public ManualLogSource(string sourceName) { SourceName = sourceName; }
         public void LogInfo(object data) { Write("Info", data); }
         public void LogWarning(object data) { Write("Warning", data); }
-        public void LogError(object data) { Write("Error", data); }
         private void Write(string level, object data)
         {
             Console.WriteLine("[" + level.PadRight(7) + ":" + SourceName.PadLeft(20) + "] " + data);

@@ -157,11 +157,6 @@ namespace BepInEx.Configuration
             return entry;
         }
 
-        public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
-        {
-            return Bind(section, key, defaultValue, new ConfigDescription(description));
-        }
-
         internal void OnSet() { if (SaveOnConfigSet) Save(); }
 
         public void Save()

@@ -305,7 +305,6 @@ namespace UnityEngine
     public static class Application
     {
         public static event Action quitting;
-        public static void Quit() { if (quitting != null) quitting(); }
     }
 
     // The keys are set by the host: Down for this frame, Held while held.

@@ -10,7 +10,6 @@ namespace UnityEngine.Events
     {
         private readonly List<Action> _listeners = new List<Action>();
         public void AddListener(Action a) { _listeners.Add(a); }
-        public void RemoveAllListeners() { _listeners.Clear(); }
         public void Invoke() { foreach (Action a in _listeners.ToArray()) a(); }
     }
 }
@@ -36,7 +35,6 @@ namespace UnityEngine.UI
         public Transition transition;
         public Navigation navigation;
         public Graphic targetGraphic;
-        public bool interactable = true;
     }
 
     public struct Navigation

@@ -29,11 +29,7 @@ namespace UnityEngine
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
         public static Vector2 operator *(Vector2 a, float f) { return new Vector2(a.x * f, a.y * f); }
         public static Vector2 operator /(Vector2 a, float f) { return new Vector2(a.x / f, a.y / f); }
-        public static bool operator ==(Vector2 a, Vector2 b) { return a.x == b.x && a.y == b.y; }
-        public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-        public override bool Equals(object o) { return o is Vector2 v && v == this; }
-        public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode(); }
         public override string ToString() { return "(" + x.ToString("0.00") + ", " + y.ToString("0.00") + ")"; }
     }
 
@@ -97,7 +93,6 @@ namespace UnityEngine
             _pixels = new Color[width * height];
         }
         public void SetPixel(int x, int y, Color c) { _pixels[y * width + x] = c; }
-        public Color GetPixel(int x, int y) { return _pixels[y * width + x]; }
         public void Apply() { }
     }
 
@@ -112,5 +107,4 @@ namespace UnityEngine
     }
 
     public class Material : Object { }
-    public class Font : Object { }
 }
