@@ -35,6 +35,7 @@ namespace GK2ThoughtfulWeek.Example
             host.Run(1f);
             Say("HUD plate: " + GameHost.HudPlateText());
             host.Unload();
+            try { System.IO.Directory.Delete(host.Dir, true); } catch { }
         }
 
         private static void Say(string what) { Console.WriteLine(); Console.WriteLine("== " + what); }
