@@ -28,7 +28,7 @@ public sealed class GameKey : Enumeration
         Left = new GameKey("Left"), Right = new GameKey("Right"), Up = new GameKey("Up"), Down = new GameKey("Down"),
         DpadLeft = new GameKey("DpadLeft"), DpadRight = new GameKey("DpadRight"), DpadUp = new GameKey("DpadUp"), DpadDown = new GameKey("DpadDown"),
         LeftTrigger = new GameKey("LeftTrigger"), RightTrigger = new GameKey("RightTrigger"),
-        LeftBumper = new GameKey("LeftBumper"), RightBumper = new GameKey("RightBumper"),
+        RightBumper = new GameKey("RightBumper"),
         LeftStick = new GameKey("LeftStick"), RightStick = new GameKey("RightStick"), Interact = new GameKey("Interact");
 }
 

@@ -50,7 +50,6 @@ public class PlayerController
     private MultiFlagAND<TakenControlType> playerTakenControlMultiFlag = new MultiFlagAND<TakenControlType>();
     private MultiFlagAND<DisabledStateType> playerDisabledStateMultiFlag = new MultiFlagAND<DisabledStateType>();
     public MultiFlagAND<TakenControlType> TakenControl { get { return playerTakenControlMultiFlag; } }
-    public MultiFlagAND<DisabledStateType> DisabledState { get { return playerDisabledStateMultiFlag; } }
 }
 
 public class GameSave

@@ -71,8 +71,6 @@ namespace UnityEngine
                     if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
         }
 
-        public GameObject() : this("New Game Object") { }
-
         private void Attach(Component c)
         {
             c.gameObject = this;
@@ -97,8 +95,6 @@ namespace UnityEngine
             foreach (Component c in _components) if (c is T t && !c.destroyed) return t;
             return null;
         }
-
-        public IEnumerable<Component> Components { get { return _components.Where(c => !c.destroyed); } }
 
         public void SetActive(bool value) { _active = value; }
         public bool activeSelf { get { return _active; } }
@@ -154,7 +150,7 @@ namespace UnityEngine
         }
     }
 
-    public class Behaviour : Component { public bool enabled = true; }
+    public class Behaviour : Component { }
     public class MonoBehaviour : Behaviour { }
 
     public class Transform : Component
