@@ -18,25 +18,30 @@ namespace GK2DayPlanner
         /// </summary>
         private static int _idx = -2;
         /// <summary>
+        /// The language _idx was worked out for.
+        /// </summary>
+        private static string _lang;
+        /// <summary>
         /// Maps the exact English text to its translations. A caller whose English wording differs
         /// by even one character gets the English back unchanged.
         /// </summary>
         private static readonly Dictionary<string, string[]> Table;
 
-        // The language's row index, -1 when it is none of ours. Worked out once.
+        // The language's row index, -1 when it is none of ours. Worked out again when the
+        // language changes.
         private static int Index
         {
             get
             {
-                // Once set, the index stays fixed for the life of the process. A later change to
-                // the override or to the game language does not reach the table lookup in L.
-                if (_idx != -2)
-                    return _idx;
-
                 string lang = null;
                 lang = FileLang();
                 // The null case turns into "en", which matches no entry and so gives -1.
                 lang = (lang ?? "en").ToLowerInvariant();
+                // A later change to the override or to the game language reaches the table lookup
+                // in L as it reaches the file lookup.
+                if (_idx != -2 && lang == _lang)
+                    return _idx;
+                _lang = lang;
                 // Set to -1 before the search so that a failed match still marks the value as
                 // worked out, and -2 is never returned.
                 _idx = -1;
@@ -124,8 +129,8 @@ namespace GK2DayPlanner
         }
 
         /// <summary>
-        /// Looks up text in the current language. The file is asked with the language read afresh
-        /// on each call, while the table uses the cached Index.
+        /// Looks up text in the current language. The file and the table are both asked with the
+        /// language read afresh on each call.
         /// </summary>
         public static string L(string en)
         {

@@ -261,13 +261,13 @@ namespace GK2DayPlanner
             if (c == null || c.IsNone) return false;
             foreach (GameKey m in c.Mods) if (!Held(m)) return false;
             // With ExclusivePlain, a chord without modifiers does not fire while
-            // any modifier is held.
+            // any other modifier is held; its own key is held while it is pressed.
             if (c.Mods.Count == 0 && ExclusivePlain)
             {
                 // Built lazily, because Parse may log warnings and needs the game's key table to
                 // be ready.
                 if (_modifiers == null) _modifiers = Modifiers();
-                foreach (GameKey m in _modifiers) if (Held(m)) return false;
+                foreach (GameKey m in _modifiers) if (m != c.Main && Held(m)) return false;
             }
             return Down(c.Main);
         }

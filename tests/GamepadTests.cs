@@ -21,6 +21,10 @@ namespace GK2ThoughtfulWeek.Tests
             Setting<bool>("Gamepad", "ExclusivePlain").Value = false;
             Host.PadPress(GameKey.RightTrigger, GameKey.RightStick);
             Assert.Equal(2, Bubble.Said.Count);
+            Setting<bool>("Gamepad", "ExclusivePlain").Value = true;
+            Setting<string>("Gamepad", "ThoughtKey").Value = "RightBumper";   // a modifier bound alone
+            Host.PadPress(GameKey.RightBumper);
+            Assert.Equal(3, Bubble.Said.Count);
         }
 
         [Fact]
