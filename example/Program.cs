@@ -52,6 +52,9 @@ namespace GK2ThoughtfulWeek.Example
             Console.WriteLine("  (window open: " + Open() + ")");
             host.PadPress(GameKey.LeftTrigger, GameKey.LeftStick);
             Console.WriteLine("  (window open: " + Open() + ")");
+            Say("The pad's thought bound to R1 alone, with ExclusivePlain on");
+            ((BepInEx.Configuration.ConfigEntry<string>)host.Plugin.Config.First(kv => kv.Key.Section == "Gamepad" && kv.Key.Key == "ThoughtKey").Value).Value = "RightBumper";
+            host.PadPress(GameKey.RightBumper);
             LazyInput.IsGamepadActive = false;
             Say("A click on the HUD plate");
             GameHost.Button("GK2ThoughtfulWeek_HudPlate", "GK2ThoughtfulWeek_HudPlate").onClick.Invoke();
