@@ -33,8 +33,7 @@ namespace GK2DayPlanner
         {
             get
             {
-                string lang = null;
-                lang = FileLang();
+                string lang = FileLang();
                 // The null case turns into "en", which matches no entry and so gives -1.
                 lang = (lang ?? "en").ToLowerInvariant();
                 // A later change to the override or to the game language reaches the table lookup

@@ -247,15 +247,13 @@ namespace GK2DayPlanner
             // zero width.
             string prefix = (id != null ? Week.DayIcon(id) : "") + " " + (id != null ? Week.SinName(id) : "");
             string clock;
-            bool hidden;
             // The clock is left out when it can't be read; the day alone still shows.
-            if (Clock.Read(out clock, out hidden, out _)) prefix = prefix + "  " + clock;
-            string s = prefix;
+            if (Clock.Read(out clock, out _, out _)) prefix = prefix + "  " + clock;
             // Unchanged text is not written again, which avoids a TextMeshPro rebuild every
             // quarter second.
-            if (s == _text) return;
-            _text = s;
-            _label.text = s;
+            if (prefix == _text) return;
+            _text = prefix;
+            _label.text = prefix;
             _nextLayout = 0; // re-read the width as soon as the text changed
         }
 

@@ -16,7 +16,7 @@ internal static class L10n {
     static readonly string[] Langs = { "en", "ru", "de", "fr", "es", "pt", "pl", "tr", "ja", "zh", "ko" };
 
     /// <summary>
-    /// Each row must hold one string per entry in Langs; a shorter row would make ary[Index] throw
+    /// Each row must hold one string per entry in Langs; a shorter row would make row[Index] throw
     /// for the later languages. Rows whose text has {0} or {1} are format strings and must be read
     /// through F or string.Format, and F supplies only {0}, so the two-placeholder EveOrders row
     /// needs a direct string.Format call.
@@ -336,14 +336,14 @@ internal static class L10n {
         // The outside text wins even when this table also has the key, so the table only fills
         // gaps and existing wording is not duplicated.
         if (ExtLoc.TryGet(key, out external)) return external;   // ключ уже есть в игре или другом моде
-        string[] ary;
+        string[] row;
         // Unknown key: returned as is, never null.
-        if (!Table.TryGetValue(key, out ary)) return key;
-        string s = ary[Index];
+        if (!Table.TryGetValue(key, out row)) return key;
+        string s = row[Index];
         // Guards against a null or empty cell in one language column; for example, an empty ko
-        // cell shows the en text. ary[0] itself is not checked, so an empty English cell returns
+        // cell shows the en text. row[0] itself is not checked, so an empty English cell returns
         // empty.
-        return string.IsNullOrEmpty(s) ? ary[0] : s;
+        return string.IsNullOrEmpty(s) ? row[0] : s;
     }
 
     /// <summary>

@@ -117,17 +117,17 @@ namespace GK2DayPlanner
             PadExclusive = Config.Bind("Gamepad", "ExclusivePlain", true, ConfigManagerDescriptions.CreateDescription("When on, a binding without a chord stays quiet while L2, R2 or R1 is held, so another mod can use that same button as a chord.", "Leave chords alone", 10, true, null, true));
             PadLogInput = Config.Bind("Gamepad", "LogInput", false, ConfigManagerDescriptions.CreateDescription("Gamepad: write every pressed key to the log, to help pick a binding.", "Log pad input", 11, true, null, true));
             // Set once, so 0.4.0's off-by-default bindings don't switch off later.
-            ConfigEntry<bool> padB = Config.Bind("Internal", "PadDefaultsApplied", false, ConfigManagerDescriptions.CreateDescription("Set once the gamepad defaults of 0.4.0 have been applied.", "Pad defaults applied", 0, true, null, false));
+            ConfigEntry<bool> padDefaultsApplied = Config.Bind("Internal", "PadDefaultsApplied", false, ConfigManagerDescriptions.CreateDescription("Set once the gamepad defaults of 0.4.0 have been applied.", "Pad defaults applied", 0, true, null, false));
             BattleDoneOn = Config.Bind("Internal", "BattleDoneOn", "", ConfigManagerDescriptions.CreateDescription("The save and day of the last Sloth battle, so a reload of that day doesn't remind again.", "Battle done on", 0, true, null, false));
             CorpsesDoneOn = Config.Bind("Internal", "CorpsesDoneOn", "", ConfigManagerDescriptions.CreateDescription("The save and day you last answered Agatha's corpse count, so a reload of that day doesn't remind again.", "Corpse count set on", 0, true, null, false));
             // Runs once per config file: an unbound pad window key gets the default chord and
             // ExclusivePlain is switched on, then the flag is stored so later user choices stand.
-            if (!padB.Value)
+            if (!padDefaultsApplied.Value)
             {
                 if (string.Equals((PadWindowKey.Value ?? "").Trim(), "None", StringComparison.OrdinalIgnoreCase))
                     PadWindowKey.Value = DefaultPadWindow;
                 if (!PadExclusive.Value) PadExclusive.Value = true;
-                padB.Value = true;
+                padDefaultsApplied.Value = true;
             }
 
             Evening.Patch(new Harmony(Guid));
@@ -147,9 +147,9 @@ namespace GK2DayPlanner
             catch (Exception e) { Log.LogWarning("Input patch: " + e.Message); }
 
             // The mod's own language: empty follows the game.
-            ConfigEntry<string> langEntry = Language = Config.Bind("Language", "Language", "", ConfigManagerDescriptions.CreateDescription("Language of this mod's texts: a code such as en, ru, pt-br, zh_cn, or your own with a file in the mod's Localization folder. Empty follows the game.", "Language", 0, false, null, true));
-            ExtLoc.Override = langEntry.Value;
-            langEntry.SettingChanged += delegate { ExtLoc.Override = langEntry.Value; };
+            Language = Config.Bind("Language", "Language", "", ConfigManagerDescriptions.CreateDescription("Language of this mod's texts: a code such as en, ru, pt-br, zh_cn, or your own with a file in the mod's Localization folder. Empty follows the game.", "Language", 0, false, null, true));
+            ExtLoc.Override = Language.Value;
+            Language.SettingChanged += delegate { ExtLoc.Override = Language.Value; };
 
             Diag.Bind(Config);
             Diag.Own(new[] { "gk2.sydavik.settings.v1" }, "Thoughtful Week", "week");

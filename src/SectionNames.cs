@@ -93,9 +93,9 @@ namespace GK2DayPlanner
                         if (File.Exists(path))
                             doc = JObject.Parse(File.ReadAllText(path, Encoding.UTF8));
                     }
-                    catch (Exception exx)
+                    catch (Exception e)
                     {
-                        Plugin.Log.LogWarning("Settings: " + path + " could not be read, left alone: " + exx.Message);
+                        Plugin.Log.LogWarning("Settings: " + path + " could not be read, left alone: " + e.Message);
                         // An unreadable file is skipped rather than replaced, so other keys in it
                         // are never lost.
                         continue;
