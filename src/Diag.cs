@@ -120,8 +120,8 @@ namespace GK2DayPlanner
 
         internal static string DescribeRect(Rect r)
         {
-            return "x " + Math.Round((double)r.x, 1) + " y " + Math.Round((double)r.y, 1) +
-                   " w " + Math.Round((double)r.width, 1) + " h " + Math.Round((double)r.height, 1);
+            return "x " + Math.Round(r.x, 1) + " y " + Math.Round(r.y, 1) +
+                   " w " + Math.Round(r.width, 1) + " h " + Math.Round(r.height, 1);
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace GK2DayPlanner
                 foreach (KeyValuePair<string, BepInEx.PluginInfo> kv in infos)
                 {
                     // The family was reported above, and this mod is left out of the list.
-                    if (family.Contains(kv.Key) || kv.Key.Equals("gk2.thoughtfulweek", StringComparison.OrdinalIgnoreCase)) continue;
+                    if (family.Contains(kv.Key) || kv.Key.Equals(Plugin.Guid, StringComparison.OrdinalIgnoreCase)) continue;
                     string version = "?";
                     try { version = kv.Value.Metadata.Version.ToString(); } catch { }
                     others.Add(kv.Key + " " + version);
@@ -227,7 +227,7 @@ namespace GK2DayPlanner
             return false;
         }
 
-        private static string Name() { return "[gk2.thoughtfulweek 0.5.2]"; }
+        private static string Name() { return "[" + Plugin.Guid + " " + Plugin.Version + "]"; }
 
         internal static void Records(string when)
         {

@@ -250,14 +250,14 @@ namespace GK2DayPlanner
                     if (p.EveCorpses.Value && _corpsesDay != day && !Remembered(p.CorpsesDoneOn, day))
                     {
                         // An ActCorpses extra in today's plan means the question is on offer.
-                        if (plan.Extras.Exists(delegate (DayExtra x) { return x.Key == "ActCorpses"; }))
+                        if (plan.Extras.Exists(delegate (DayExtra x) { return x.Key == Week.CorpsesKey; }))
                         {
                             say.Add(L10n.F("EveCorpses", plan.Sin));
                         }
                     }
                     Note("corpse count", !p.EveCorpses.Value ? "off (switch)"
                         : (_corpsesDay == day || Remembered(p.CorpsesDoneOn, day)) ? "quiet (answered today)"
-                        : !plan.Extras.Exists(delegate (DayExtra x) { return x.Key == "ActCorpses"; }) ? "quiet (not offered)" : "reminded");
+                        : !plan.Extras.Exists(delegate (DayExtra x) { return x.Key == Week.CorpsesKey; }) ? "quiet (not offered)" : "reminded");
                     break;
                 case "day_envy":
                     // the resurrection rite, the way the sermon is: a known day,
@@ -379,7 +379,7 @@ namespace GK2DayPlanner
                 foreach (GameSceneData g in MainGame.Instance.GameSave.worldData.gameSceneDataList)
                     if (g != null && g.wgoDataList != null)
                         foreach (WgoData w in g.wgoDataList)
-                            if (w != null && !string.IsNullOrEmpty(w.id) && w.id.StartsWith("panic_reduction_machine"))
+                            if (w != null && !string.IsNullOrEmpty(w.id) && w.id.StartsWith(WorldFacts.PrMachinePrefix))
                             {
                                 CraftComponent cc = w.CraftComponent;
                                 if (cc != null && (cc.IsStarted || cc.CurrentCraftElement != null)) return true;

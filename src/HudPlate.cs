@@ -309,8 +309,8 @@ namespace GK2DayPlanner
                     + " at screen " + Screen.width + "x" + Screen.height
                     + ": likes counter rect " + Diag.DescribeRect(ScreenRect(_likes.rectTransform))
                     + " (px), plate rect " + Diag.DescribeRect(ScreenRect(_rt)) + " (px), plate size " + _rt.sizeDelta
-                    + " (UI units), text " + System.Math.Round((double)_label.preferredWidth, 1) + "x"
-                    + System.Math.Round((double)_label.preferredHeight, 1) + " at font size " + _label.fontSize
+                    + " (UI units), text " + System.Math.Round(_label.preferredWidth, 1) + "x"
+                    + System.Math.Round(_label.preferredHeight, 1) + " at font size " + _label.fontSize
                     + ", likes font " + _likes.fontSize
                     + ", canvas scale " + ((_rt.GetComponentInParent<Canvas>() != null) ? _rt.GetComponentInParent<Canvas>().rootCanvas.scaleFactor : 0f));
             }

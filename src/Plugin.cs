@@ -152,7 +152,7 @@ namespace GK2DayPlanner
             Language.SettingChanged += delegate { ExtLoc.Override = Language.Value; };
 
             Diag.Bind(Config);
-            Diag.Own(new[] { "gk2.sydavik.settings.v1" }, "Thoughtful Week", "week");
+            Diag.Own(new[] { SaLink.Key }, "Thoughtful Week", "week");
             Framework.TryRegister(this);
             SaLink.Join(this, OpenWeek);
             EndCfgBatch();
@@ -408,7 +408,7 @@ namespace GK2DayPlanner
                 if (plan != null && plan.Known && !string.IsNullOrEmpty(plan.Activity)) return true;
                 if (Week.TearsLine(plan) != null) return true;
                 // The tears extra is left out because TearsLine above already decides it.
-                if (plan != null && plan.Extras.Any(x => x.Key != "ActTears")) return true;
+                if (plan != null && plan.Extras.Any(x => x.Key != Week.TearsKey)) return true;
                 if (Week.OrdersWorthAWord()) return true;
             }
             catch { }

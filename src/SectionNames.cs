@@ -76,7 +76,7 @@ namespace GK2DayPlanner
 
                 // The framework keys its files by this id; Reload below must receive the same
                 // string.
-                var dir = getDir.Invoke(null, new object[] { "gk2.thoughtfulweek" }) as string;
+                var dir = getDir.Invoke(null, new object[] { Plugin.Guid }) as string;
                 if (string.IsNullOrEmpty(dir))
                     return;
                 Directory.CreateDirectory(dir);
@@ -127,7 +127,7 @@ namespace GK2DayPlanner
                 // Reload only when a file changed, and only where the framework offers it;
                 // otherwise the names appear on the next load.
                 if (wrote && reload != null)
-                    reload.Invoke(null, new object[] { "gk2.thoughtfulweek" });
+                    reload.Invoke(null, new object[] { Plugin.Guid });
                 if (wrote)
                     Plugin.Log.LogInfo("Settings: wrote the block names to " + dir);
             }
